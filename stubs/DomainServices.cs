@@ -1,6 +1,4 @@
-// Stand-in for the server side of WCF RIA Services, which no registry serves here: only what
-// ChinookDomainService and its host call.
-using System;
+// Stand-in for WCF RIA Services' server side, which no registry serves: what ChinookDomainService and its host call.
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Objects;
@@ -9,7 +7,6 @@ using System.ServiceModel.DomainServices.Server;
 
 namespace System.ServiceModel.DomainServices.Hosting
 {
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class EnableClientAccessAttribute : Attribute
     {
     }
@@ -33,9 +30,9 @@ namespace System.ServiceModel.DomainServices.Server
             Operation = operation;
         }
 
-        public object Entity { get; private set; }
-        public object OriginalEntity { get; private set; }
-        public DomainOperation Operation { get; private set; }
+        public object Entity { get; }
+        public object OriginalEntity { get; }
+        public DomainOperation Operation { get; }
     }
 
     public class ChangeSet
@@ -45,7 +42,7 @@ namespace System.ServiceModel.DomainServices.Server
             ChangeSetEntries = entries.ToList();
         }
 
-        public IList<ChangeSetEntry> ChangeSetEntries { get; private set; }
+        public IList<ChangeSetEntry> ChangeSetEntries { get; }
 
         public object GetOriginal(object entity)
         {
@@ -57,8 +54,7 @@ namespace System.ServiceModel.DomainServices.Server
     {
         protected ChangeSet ChangeSet { get; private set; }
 
-        // Hands each entry to the method named by the operation and the entity's type (InsertTrack,
-        // UpdateTrack, DeleteTrack), then persists the changes.
+        // Hands each entry to the method named by operation and type (InsertTrack, ...), then saves.
         public virtual void Submit(ChangeSet changeSet)
         {
             ChangeSet = changeSet;
@@ -93,8 +89,7 @@ namespace System.ServiceModel.DomainServices.EntityFramework
 
     public static class ObjectContextExtensions
     {
-        // Attaches the entity unchanged, then marks modified what differs from the original, or every
-        // property when there is no original.
+        // Marks modified what differs from the original, or everything when there is none.
         public static void AttachAsModified<T>(this ObjectSet<T> objectSet, T current, T original) where T : class
         {
             objectSet.Attach(current);

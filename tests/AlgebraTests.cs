@@ -7,9 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// Starts 002_Algebra/host.sh as the README does, and stops it by its PID.
-    /// </summary>
+    // Starts 002_Algebra/host.sh as the README does, and stops it by its PID.
     public class AlgebraHost : IDisposable
     {
         public const string Url = "http://127.0.0.1:8091/Fundamentals/";

@@ -8,10 +8,7 @@ using HelloRIA.Web;
 
 namespace HelloRIA.Example
 {
-    /// <summary>
-    /// Does the host's part for ChinookDomainService: one service per request, with the tracks handed over
-    /// as the client sends them, detached.
-    /// </summary>
+    // The host's part: one ChinookDomainService per request, handed tracks as a client sends them (detached).
     public static class Program
     {
         public static int Main(string[] args)
@@ -42,9 +39,6 @@ namespace HelloRIA.Example
                     case "delete":
                         Submit(Load(int.Parse(args[1])), null, DomainOperation.Delete);
                         break;
-                    default:
-                        Console.Error.WriteLine("usage: tracks <letter> | add <id> <name> <mediaTypeId> <milliseconds> <unitPrice> [composer] | rename <id> <new name> | delete <id>");
-                        return 2;
                 }
                 return 0;
             }
@@ -55,7 +49,6 @@ namespace HelloRIA.Example
             }
         }
 
-        // The track as the client holds it from an earlier query.
         static Track Load(int trackId)
         {
             ChinookEntities context = new ChinookEntities();

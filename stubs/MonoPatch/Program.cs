@@ -1,52 +1,39 @@
-// Build step that mends two assemblies for running Entity Framework 4 on System.Data.SQLite 2.0.4 under Mono.
-//  sde <mono System.Data.Entity.dll> <net48 reference System.Data.Entity.dll> <out.dll>
-//      Mono's System.Data.Entity.dll has none of its System.Data.Resources.* (the CSDL/SSDL/MSL schemas):
-//      copy them in from the reference assembly.
-//  linq <System.Data.SQLite.Linq.dll 1.0.115.5> <out.dll>
-//      It calls SQLiteConnection.ParseConnectionString(string, bool, bool); 2.0.4 has a fourth parameter,
-//      bool strict: pass false.
+// Build step mending, in an output folder, two assemblies for Entity Framework 4 on System.Data.SQLite 2.0.4 under
+// Mono: System.Data.Entity.dll gets the System.Data.Resources.* that Mono's lacks, from the net48 reference assembly;
+// System.Data.SQLite.Linq.dll 1.0.115.5 passes strict = false to 2.0.4's ParseConnectionString.
+// Usage: MonoPatch <NuGet package root> <output folder>
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 
-var resolver = new DefaultAssemblyResolver();
-resolver.AddSearchDirectory("/usr/lib/mono/4.5");
-var asm = AssemblyDefinition.ReadAssembly(args[1], new ReaderParameters { InMemory = true, AssemblyResolver = resolver });
-int changes = 0;
-if (args[0] == "sde")
+var entity = AssemblyDefinition.ReadAssembly("/usr/lib/mono/4.5/System.Data.Entity.dll");
+var reference = AssemblyDefinition.ReadAssembly(args[0] + "microsoft.netframework.referenceassemblies.net48/1.0.3/build/.NETFramework/v4.8/System.Data.Entity.dll");
+foreach (var r in reference.MainModule.Resources.OfType<EmbeddedResource>().Where(r => r.Name.StartsWith("System.Data.Resources.")))
 {
-    var have = new HashSet<string>(asm.MainModule.Resources.Select(r => r.Name));
-    foreach (var r in AssemblyDefinition.ReadAssembly(args[2]).MainModule.Resources.OfType<EmbeddedResource>())
+    entity.MainModule.Resources.Add(new EmbeddedResource(r.Name, ManifestResourceAttributes.Public, r.GetResourceData()));
+}
+entity.Write(Path.Combine(args[1], "System.Data.Entity.dll"));
+
+var linq = AssemblyDefinition.ReadAssembly(args[0] + "system.data.sqlite.linq/1.0.115.5/lib/net46/System.Data.SQLite.Linq.dll");
+int changes = 0;
+foreach (var m in linq.MainModule.GetTypes().SelectMany(t => t.Methods).Where(m => m.HasBody))
+{
+    var il = m.Body.GetILProcessor();
+    foreach (var ins in m.Body.Instructions.ToList())
     {
-        if (r.Name.StartsWith("System.Data.Resources.", StringComparison.Ordinal) && have.Add(r.Name))
+        if (ins.Operand is MethodReference mr && mr.Name == "ParseConnectionString" && mr.Parameters.Count == 3)
         {
-            asm.MainModule.Resources.Add(new EmbeddedResource(r.Name, ManifestResourceAttributes.Public, r.GetResourceData()));
+            var repl = new MethodReference(mr.Name, mr.ReturnType, mr.DeclaringType);
+            foreach (var p in mr.Parameters)
+            {
+                repl.Parameters.Add(new ParameterDefinition(p.ParameterType));
+            }
+            repl.Parameters.Add(new ParameterDefinition(linq.MainModule.TypeSystem.Boolean));
+            il.InsertBefore(ins, il.Create(OpCodes.Ldc_I4_0));
+            ins.Operand = repl;
             changes++;
         }
     }
 }
-else
-{
-    foreach (var m in asm.MainModule.GetTypes().SelectMany(t => t.Methods).Where(m => m.HasBody))
-    {
-        var il = m.Body.GetILProcessor();
-        foreach (var ins in m.Body.Instructions.ToList())
-        {
-            if (ins.Operand is MethodReference mr && mr.Name == "ParseConnectionString"
-                && mr.DeclaringType.Name == "SQLiteConnection" && mr.Parameters.Count == 3)
-            {
-                var repl = new MethodReference(mr.Name, mr.ReturnType, mr.DeclaringType);
-                foreach (var p in mr.Parameters)
-                {
-                    repl.Parameters.Add(new ParameterDefinition(p.ParameterType));
-                }
-                repl.Parameters.Add(new ParameterDefinition(asm.MainModule.TypeSystem.Boolean));
-                il.InsertBefore(ins, il.Create(OpCodes.Ldc_I4_0));
-                ins.Operand = repl;
-                changes++;
-            }
-        }
-    }
-}
-asm.Write(args.Last());
-Console.WriteLine($"MonoPatch {args[0]}: {changes} change(s) -> {args.Last()}");
+linq.Write(Path.Combine(args[1], "System.Data.SQLite.Linq.dll"));
+Console.WriteLine($"MonoPatch: {changes} call(s) mended -> {args[1]}");
 return changes > 0 ? 0 : 1;
