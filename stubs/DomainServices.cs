@@ -44,9 +44,9 @@ namespace System.ServiceModel.DomainServices.Server
 
         public IList<ChangeSetEntry> ChangeSetEntries { get; }
 
-        public object GetOriginal(object entity)
+        public T GetOriginal<T>(T entity) where T : class
         {
-            return ChangeSetEntries.First(e => e.Entity == entity).OriginalEntity;
+            return (T)ChangeSetEntries.First(e => e.Entity == entity).OriginalEntity;
         }
     }
 

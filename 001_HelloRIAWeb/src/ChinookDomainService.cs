@@ -299,11 +299,8 @@ namespace HelloRIA.Web
 
         public void UpdateTrack(Track currentTrack)
         {
-            ChangeSet changeSet = this.ChangeSet;
-            Track originalTrack;
-
             // Retrieve the original copy of this track from the change set.
-            originalTrack = (Track)(changeSet.GetOriginal(currentTrack));
+            Track originalTrack = ChangeSet.GetOriginal(currentTrack);
             ObjectContext.Tracks.
                 AttachAsModified(currentTrack, originalTrack);
         }
