@@ -275,7 +275,7 @@ namespace HelloRIA.Web
     
     // The DomainService inherits from a EntityFramework DomainService derived from DomainService.
     // It encapsulates the following ObjectContext: ChinookEntities.
-    [global::System.ServiceModel.DomainServices.Hosting.EnableClientAccessAttribute()]
+    [EnableClientAccess()]
     public class ChinookDomainService : LinqToEntitiesDomainService<ChinookEntities>
     {
         public IQueryable<Track> GetTracksByFirstLetter(string firstLetter)
